@@ -76,6 +76,8 @@ public class Menu : MonoBehaviour
             PlayerPrefs.SetInt("NewGame",1);
         }
         Bank.text = PlayerPrefs.GetInt("Cash").ToString() + "$";
+        // The car's own Start may not have run yet, so its THP is set here before the label reads it.
+        car.GetComponent<Car>().SetPower();
         CarPower.text = (car.GetComponent<Car>().SHP + car.GetComponent<Car>().THP).ToString("F0") + " HP";
 
         // Range with int arguments excludes the upper bound, so this picks 0, 1 or 2 and shows the
@@ -254,15 +256,15 @@ public class Menu : MonoBehaviour
                 PlayerPrefs.SetInt("Cash", PlayerPrefs.GetInt("Cash") - part_price);
                 PlayerPrefs.SetInt(car.name + EnginePartName + stage.ToString(), 1);
                 PlayerPrefs.SetInt(car.name + EnginePartName, stage);
-                GoBack();
                 car.GetComponent<Car>().SetPower();
+                GoBack();
             }
         }
         else
         {
             PlayerPrefs.SetInt(car.name + EnginePartName, stage);
-            GoBack();
             car.GetComponent<Car>().SetPower();
+            GoBack();
         }
     }
 
