@@ -9,7 +9,8 @@ using Xunit;
 
 /// <summary>Runs the game as the start joins it: its scene builders and its typed lines, on a fresh save.</summary>
 public static class Game {
-	public static void Start(string scene = "menu", bool android = false, params (string key, int value)[] saved) {
+	public static void Start(string scene = "menu", bool android = false, int seed = 1, params (string key, int value)[] saved) {
+		UnityEngine.Random.generator = new System.Random(seed);
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "dragracing-tests", Guid.NewGuid().ToString("N"));
 		Application.platform = android ? RuntimePlatform.Android : RuntimePlatform.WindowsPlayer;
 		EngineLoop.Steps = 0;

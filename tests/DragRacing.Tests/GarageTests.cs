@@ -32,10 +32,9 @@ public class GarageTests {
 
 	[Fact]
 	public void VideoOfferShowsAboutOneTimeInThree() {
-		UnityEngine.Random.generator = new System.Random(3);
 		int shown = 0;
 		for (int i = 0; i < 30; i++) {
-			Game.Start();
+			Game.Start(seed: i);
 			shown += Game.Shown("WatchVideo") ? 1 : 0;
 		}
 		Assert.InRange(shown, 5, 15);
