@@ -45,10 +45,6 @@ namespace UnityEngine {
 		public static Vector3 operator *(Vector3 a, float d) {
 			return new Vector3(a.x * d, a.y * d, a.z * d);
 		}
-
-		public override string ToString() {
-			return string.Format("({0:F2}, {1:F2}, {2:F2})", x, y, z);
-		}
 	}
 
 	public struct Quaternion {
@@ -111,10 +107,6 @@ namespace UnityEngine {
 			this.g = g;
 			this.b = b;
 			a = 1f;
-		}
-
-		public override string ToString() {
-			return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 		}
 	}
 

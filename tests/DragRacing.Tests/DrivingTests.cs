@@ -26,6 +26,7 @@ public class DrivingTests {
 		Assert.True(Game.RunUntil(() => !player.WaitMode, 0.5f));
 		Assert.InRange(Time.time - start, 3.38f, 3.42f);
 		Assert.False(bot.WaitMode);
+		Assert.Equal(1, bot.gear);
 		int botGear = 0;
 		Assert.True(Game.RunUntil(() => (botGear = System.Math.Max(botGear, bot.gear)) > 0 && race.status.text == "You Win!", 30f));
 		Assert.True(bot.AutoGearBox);
@@ -123,14 +124,19 @@ public class DrivingTests {
 	}
 
 	[Fact]
-	public void AutomaticBoxTakesReverseFromTheBrakeAndFirstFromTheThrottleAtAStandstill() {
+	public void AutomaticBoxShiftsAndTakesReverseOrFirstAtAStandstill() {
 		Game.Start("test_track");
 		Car car = Game.Player;
-		Game.Do("press G", "press DownArrow", "wait 1");
+		Game.Do("press G", "press DownArrow", "wait 0.5");
 		Assert.Equal(-1, car.gear);
 		Assert.True(car.transform.position.z < -0.1f);
 		Game.Do("release DownArrow", "press UpArrow", "wait 0.1");
 		Assert.Equal(1, car.gear);
+		Game.Do("wait 6");
+		int top = car.gear;
+		Assert.True(top > 2);
+		Game.Do("release UpArrow", "press DownArrow");
+		Assert.True(Game.RunUntil(() => car.gear > 0 && car.gear < top, 5f));
 	}
 
 	[Fact]
