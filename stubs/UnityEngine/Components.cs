@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (it can't run here): plain straight-line physics, and sound,
 // particles and rendering that keep what is set on them and count plays and emits.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum RigidbodyConstraints { None, FreezePositionX }
@@ -28,7 +29,7 @@ namespace UnityEngine {
 
 		internal void Simulate() {
 			float drive = 0f, brake = 0f, dt = Time.deltaTime;
-			var wheels = new System.Collections.Generic.List<WheelCollider>();
+			var wheels = new List<WheelCollider>();
 			foreach (GameObject go in EngineLoop.Objects)
 				if (go.GetComponent<WheelCollider>() is WheelCollider wheel && go.activeInHierarchy && IsAbove(go.transform)) {
 					wheels.Add(wheel);
