@@ -30,12 +30,11 @@ namespace UnityEngine {
 		internal void Simulate() {
 			float drive = 0f, brake = 0f, dt = Time.deltaTime;
 			var wheels = new List<WheelCollider>();
-			foreach (GameObject go in EngineLoop.Objects)
-				if (go.GetComponent<WheelCollider>() is WheelCollider wheel && go.activeInHierarchy && IsAbove(go.transform)) {
-					wheels.Add(wheel);
-					drive += wheel.motorTorque / wheel.radius;
-					brake += wheel.brakeTorque / wheel.radius;
-				}
+			FindWheels(transform, wheels);
+			foreach (WheelCollider wheel in wheels) {
+				drive += wheel.motorTorque / wheel.radius;
+				brake += wheel.brakeTorque / wheel.radius;
+			}
 			float grip = mass * 9.81f;
 			Vector3 forward = transform.forward;
 			float speed = Vector3.Dot(velocity, forward) + (Mathf.Clamp(drive, -grip, grip) + Vector3.Dot(force, forward)) / mass * dt;
@@ -48,11 +47,13 @@ namespace UnityEngine {
 				wheel.rpm = speed / (2f * (float)Math.PI * wheel.radius) * 60f;
 		}
 
-		bool IsAbove(Transform t) {
-			for (; t != null; t = t.parent)
-				if (t == transform)
-					return true;
-			return false;
+		static void FindWheels(Transform t, List<WheelCollider> wheels) {
+			if (!t.gameObject.activeSelf)
+				return;
+			if (t.GetComponent<WheelCollider>() is WheelCollider wheel)
+				wheels.Add(wheel);
+			foreach (Transform child in t.children)
+				FindWheels(child, wheels);
 		}
 	}
 
