@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
+using System.IO;
 
 public class Share_Screenshot : MonoBehaviour
 {
@@ -21,8 +22,11 @@ public class Share_Screenshot : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
         destination = Application.persistentDataPath + "/ScreenShots/" + "temp_screenshot.png";
+        Directory.CreateDirectory(Application.persistentDataPath + "/ScreenShots/");
+        File.Delete(destination);
         
-        Application.CaptureScreenshot(destination);
+        // On mobile the capture takes a name under persistentDataPath, and is written at the end of the frame.
+        Application.CaptureScreenshot("ScreenShots/" + "temp_screenshot.png");
         
         StartCoroutine(shareScreenshot(destination)); 
 
@@ -40,6 +44,8 @@ public class Share_Screenshot : MonoBehaviour
 
         if (!Application.isEditor)
         {
+            while (!File.Exists(destination))
+                yield return null;
             AndroidJavaClass intentClass = new AndroidJavaClass("android.content.Intent");
             AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");
             intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));

@@ -10,7 +10,7 @@ using System.Linq;
 namespace UnityEngine {
 	/// <summary>
 	/// Loads scenes from the builders that the start registers and runs them in fixed steps of
-	/// 0.02 s: physics, each active behaviour's FixedUpdate, Update, then coroutines.
+	/// 0.02 s: physics, each active behaviour's FixedUpdate, Update, coroutines, then screenshots.
 	/// </summary>
 	public static class EngineLoop {
 		public const float Step = 0.02f;
@@ -22,6 +22,7 @@ namespace UnityEngine {
 		public static bool QuitRequested;
 		internal static string pendingScene;
 		internal static bool loading;
+		internal static readonly List<string> captures = new List<string>();
 		static readonly List<Routine> routines = new List<Routine>();
 
 		class Routine {
@@ -87,6 +88,14 @@ namespace UnityEngine {
 					routines.Remove(r);
 				else if (Steps >= r.step && Time.time >= r.until - 0.0001f)
 					Resume(r);
+			foreach (string path in captures)
+				if (Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(path)))) {
+					File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGNgYGAAAAAEAAH2FzhVAAAAAElFTkSuQmCC"));
+					Log("screenshot saved: " + path);
+				} else {
+					Log("screenshot not saved, no folder for: " + path);
+				}
+			captures.Clear();
 			if (pendingScene != null) {
 				string name = pendingScene;
 				pendingScene = null;
@@ -159,11 +168,15 @@ namespace UnityEngine {
 			EngineLoop.pendingScene = name;
 		}
 
-		/// <summary>The renderer is not rebuilt: a blank 1x1 PNG stands in for the picture.</summary>
-		public static void CaptureScreenshot(string path) {
-			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
-			File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGNgYGAAAAAEAAH2FzhVAAAAAElFTkSuQmCC"));
-			EngineLoop.Log("screenshot saved: " + path);
+		/// <summary>
+		/// The renderer is not rebuilt: a blank 1x1 PNG stands in for the picture. As in Unity, it is
+		/// written at the end of the frame into a folder that must be there; on mobile the name is
+		/// appended to persistentDataPath.
+		/// </summary>
+		public static void CaptureScreenshot(string filename) {
+			if (platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer)
+				filename = persistentDataPath + "/" + filename;
+			EngineLoop.captures.Add(filename);
 		}
 	}
 

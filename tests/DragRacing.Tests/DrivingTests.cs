@@ -206,8 +206,11 @@ public class DrivingTests {
 	[Fact]
 	public void ShareSavesTheScreenshotAndSendsTheIntent() {
 		Game.Start("test_track", android: true);
-		Game.Do("takeScreenShotAndShare", "wait 0.1");
+		Game.Do("takeScreenShotAndShare", "wait 0.1", "takeScreenShotAndShare", "wait 0.1");
 		string file = Application.persistentDataPath + "/ScreenShots/temp_screenshot.png";
+		// Each share waits for its own capture to be written.
+		Assert.Equal(new[] { "screenshot saved:", "share sent:", "screenshot saved:", "share sent:" },
+			EngineLoop.Events.Where(e => e.StartsWith("screenshot") || e.StartsWith("share")).Select(e => string.Join(" ", e.Split(' ').Take(2))));
 		Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
 		string link = Game.Find<Share_Screenshot>().GooglePlayLink;
 		Assert.Contains("share sent: Intent { act=android.intent.action.SEND typ=image/png extras={android.intent.extra.STREAM=file://" + file
