@@ -207,6 +207,7 @@ public class Car : MonoBehaviour {
 	}
 
 	void FixedUpdate() {
+		bool limiter = false;
 		// This is driven-axle wheel rpm, not engine rpm. DriveTrain 0 drives the front, 1 the rear
 		// and 0.5 splits torque evenly.
 		if (DriveTrain < 0.5f) {
@@ -286,10 +287,7 @@ public class Car : MonoBehaviour {
 			} else {//Limiter
 				RevEngineSound.volume = 0.3f;
 				RevEngineSound.pitch -= 0.15f;
-				FL.brakeTorque = (1f-DriveTrain) * 2000f;
-				FR.brakeTorque = (1f-DriveTrain) * 2000f;
-				RL.brakeTorque = DriveTrain * 2000f;
-				RR.brakeTorque = DriveTrain * 2000f;
+				limiter = true;
 			}
 			if (gear >= 0) {
 				// Power cuts out above a wheel-rpm ceiling. Ratio 3 with MaxRPM 7000 allows wheel
@@ -428,6 +426,12 @@ public class Car : MonoBehaviour {
 					gear = 1;
 				}
 			}
+		}
+		if (limiter) {//Limiter brake, set after the pedals so that they do not undo it
+			FL.brakeTorque = (1f-DriveTrain) * 2000f;
+			FR.brakeTorque = (1f-DriveTrain) * 2000f;
+			RL.brakeTorque = DriveTrain * 2000f;
+			RR.brakeTorque = DriveTrain * 2000f;
 		}
 
 		if (!WaitMode) {
@@ -593,7 +597,7 @@ public class Car : MonoBehaviour {
 			// The handbrake also opens the clutch.
 			ClutchValue = 1f;
 			EBrakeValue = 1f;
-		} else {
+		} else if (!WaitMode) {//Wait mode keeps its handbrake
 			EBrakeValue = 0;
 		}
 		SteerValue = Input.GetAxis("Horizontal");
