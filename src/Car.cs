@@ -221,8 +221,8 @@ public class Car : MonoBehaviour {
 
 		if (Turbo) {
 			// Target volume is throttle/2 * (pitch - 0.3); full throttle at pitch 1 gives 0.35.
-			TurboSound.volume = Mathf.Lerp (TurboSound.volume, 1f * ThrottleValue / 2f * Mathf.Clamp(RevEngineSound.pitch - 0.3f, 0, 10), 0.15f);
-			TurboSound.pitch = Mathf.Lerp (TurboSound.pitch, RevEngineSound.pitch * 1f, 0.1f);
+			TurboSound.volume = Mathf.Lerp (TurboSound.volume, ThrottleValue / 2f * Mathf.Clamp(RevEngineSound.pitch - 0.3f, 0, 10), 0.15f);
+			TurboSound.pitch = Mathf.Lerp (TurboSound.pitch, RevEngineSound.pitch, 0.1f);
 			FullBoostSound.pitch = TurboSound.pitch * 1.2f;
 			if (ThrottleValue > 0 && ClutchValue<0.1f) {
 				if (TurboSound.volume > 0.16f) {//When turbo is working
@@ -268,12 +268,12 @@ public class Car : MonoBehaviour {
 		RevEngineSound.volume = Mathf.Clamp (RevEngineSound.pitch * 0.9f*(1+ThrottleValue),0.3f,1f);
 
 		if (gear > 0) {//Driveing gears
-			if (RevEngineSound.pitch < (float)MaxRPM / 7000f) {
+			if (RevEngineSound.pitch < MaxRPM / 7000f) {
 				if (ClutchValue > 0f) {
 					// Pitch moves 20% toward (1-clutch)*(1+rpm/9)/(145/ratio). Ratio 3 at wheel
 					// rpm 450 gives about 1.06, clamped to 1.01 when MaxRPM is 7000.
-					RevEngineSound.pitch = Mathf.Lerp (RevEngineSound.pitch, Mathf.Clamp ((1f-ClutchValue) * (1 + rpm / 9) / (145f / gears [gear - 1]), 0.1f, (float)MaxRPM/7000f + 0.01f), 0.2f);//Engine pitch curve
-					if (RevEngineSound.pitch < (float)MaxRPM / 7000f) {
+					RevEngineSound.pitch = Mathf.Lerp (RevEngineSound.pitch, Mathf.Clamp ((1f-ClutchValue) * (1 + rpm / 9) / (145f / gears [gear - 1]), 0.1f, MaxRPM/7000f + 0.01f), 0.2f);//Engine pitch curve
+					if (RevEngineSound.pitch < MaxRPM / 7000f) {
 						RevEngineSound.pitch += ThrottleValue / 19f * ClutchValue * 4.4f;
 					} else {//Limiter
 						RevEngineSound.volume = 0.3f;
@@ -292,7 +292,7 @@ public class Car : MonoBehaviour {
 			if (gear >= 0) {
 				// Power cuts out above a wheel-rpm ceiling. Ratio 3 with MaxRPM 7000 allows wheel
 				// rpm below 490; above it WHP is -30.
-				if (1 + (rpm / 10) < (150 / gears [gear - 1]) * ((float)MaxRPM / 7000f)) {
+				if (1 + (rpm / 10) < (150 / gears [gear - 1]) * (MaxRPM / 7000f)) {
 					if (gear == 1) {
 						if (Speed > 20) { 
 							if (!NOS_Active) {
@@ -313,7 +313,7 @@ public class Car : MonoBehaviour {
 				} else if (gear != 0) { WHP = -30f; }//Limiter
 			}
 		} else if (gear == -1) {
-			if (1 + (rpm / 10) < (150 / gears [0]) * ((float)MaxRPM / 7000f)) {
+			if (1 + (rpm / 10) < (150 / gears [0]) * (MaxRPM / 7000f)) {
 				// The automatic box maps the brake to reverse when stopped, so it drives reverse
 				// from BrakeValue.
 				if (!AutoGearBox)
@@ -322,8 +322,8 @@ public class Car : MonoBehaviour {
 					WHP = -BrakeValue * (SHP + THP) * (0.1f + gears [0] / 6) * HP.Evaluate (RevEngineSound.pitch);//Power output curve
 			}
 			else { WHP = -30f; }//Limiter
-			RevEngineSound.pitch = Mathf.Lerp (RevEngineSound.pitch, Mathf.Clamp ((1-ClutchValue) * (1 + rpm / 9) / (145f / gears [0]), 0.1f, (float)MaxRPM/7000f + 0.01f), 0.2f);//Engine pitch curve
-			if (RevEngineSound.pitch < (float)MaxRPM / 7000f) {
+			RevEngineSound.pitch = Mathf.Lerp (RevEngineSound.pitch, Mathf.Clamp ((1-ClutchValue) * (1 + rpm / 9) / (145f / gears [0]), 0.1f, MaxRPM/7000f + 0.01f), 0.2f);//Engine pitch curve
+			if (RevEngineSound.pitch < MaxRPM / 7000f) {
 				RevEngineSound.pitch += ThrottleValue / 19f * ClutchValue * 4.4f;
 			} else {//Limiter
 				RevEngineSound.volume = 0.3f;
@@ -336,7 +336,7 @@ public class Car : MonoBehaviour {
 		} else {
 			WHP = 0f;
 			if (!LaunchControl) {
-				if (RevEngineSound.pitch < (float)MaxRPM / 7000f) {
+				if (RevEngineSound.pitch < MaxRPM / 7000f) {
 					if (RevEngineSound.pitch > 0.1f) {
 						RevEngineSound.pitch += ThrottleValue / 19f - 0.01f;
 					} else {
@@ -372,8 +372,8 @@ public class Car : MonoBehaviour {
 		}
 
 		// Effective lock shrinks with speed: half at Speed 35, a third at Speed 70.
-		FL.steerAngle = Mathf.Clamp (Mathf.Lerp (FL.steerAngle, (SteerValue * (float)SteerLock)/(1+Speed/35), 0.25f), -SteerLock, SteerLock);
-		FR.steerAngle = Mathf.Clamp (Mathf.Lerp (FR.steerAngle, (SteerValue * (float)SteerLock)/(1+Speed/35), 0.25f), -SteerLock, SteerLock);
+		FL.steerAngle = Mathf.Clamp (Mathf.Lerp (FL.steerAngle, (SteerValue * SteerLock)/(1+Speed/35), 0.25f), -SteerLock, SteerLock);
+		FR.steerAngle = Mathf.Clamp (Mathf.Lerp (FR.steerAngle, (SteerValue * SteerLock)/(1+Speed/35), 0.25f), -SteerLock, SteerLock);
 		if(!AI) {
 			InteriorWheel.localEulerAngles = new Vector3 (0, FL.steerAngle * 6, 0);
 			RPM_dash.localEulerAngles = new Vector3 (0, (RevEngineSound.pitch) * 170f * rpm_factor, 0);
