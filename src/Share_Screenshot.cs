@@ -16,12 +16,10 @@ public class Share_Screenshot : MonoBehaviour
 
     IEnumerator takeScreenshotAndSave()
     {
-        string destination = string.Empty;
-
         // Waits until the frame is fully rendered so the capture includes it.
         yield return new WaitForEndOfFrame();
 
-        destination = Application.persistentDataPath + "/ScreenShots/" + "temp_screenshot.png";
+        string destination = Application.persistentDataPath + "/ScreenShots/" + "temp_screenshot.png";
         Directory.CreateDirectory(Application.persistentDataPath + "/ScreenShots/");
         File.Delete(destination);
         
