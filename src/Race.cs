@@ -25,16 +25,16 @@ public class Race : MonoBehaviour
     {
         // Needs at least two spawns. The bot takes spawn 1 when the player is on spawn 0, and
         // spawn 0 otherwise.
-        int r = Random.Range(0,spawns.Length);
-        int b = 0;
-        if(r == 0){
-            b = 1;
+        int player_spawn = Random.Range(0,spawns.Length);
+        int bot_spawn = 0;
+        if(player_spawn == 0){
+            bot_spawn = 1;
         }
         else{
-            b = 0;
+            bot_spawn = 0;
         }
-        player = Instantiate(CarPrefab, spawns[r].position, spawns[r].rotation) as GameObject;
-        bot = Instantiate(CarPrefab, spawns[b].position, spawns[b].rotation) as GameObject;
+        player = Instantiate(CarPrefab, spawns[player_spawn].position, spawns[player_spawn].rotation) as GameObject;
+        bot = Instantiate(CarPrefab, spawns[bot_spawn].position, spawns[bot_spawn].rotation) as GameObject;
         player.GetComponent<Car>().WaitMode = true;	
         bot.GetComponent<Car>().WaitMode = true; 
         bot.GetComponent<Car>().AI = true;
